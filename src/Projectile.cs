@@ -121,6 +121,7 @@ public class Projectile : MonoBehaviour {
             Collider[] hitColliders = Physics.OverlapSphere(transform.position, m_SplashDamageRadius);
             foreach (Collider hit in hitColliders)
             {
+                hit.SendMessage("OnTakeDamageExplosion", m_Damage, SendMessageOptions.DontRequireReceiver);
             }
 
         }
