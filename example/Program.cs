@@ -16,7 +16,7 @@ static class Program {
 		building.AddComponent<Rigidbody>();
 		building.AddComponent<Collider>().size = new Vector3( 2, 10, 2 );
 		building.AddComponent<HealthScript>().m_HealthMax = 50.0f;
-		Make( name + " mesh", "Untagged", position ).transform.parent = building.transform;
+		Make( name + " mesh", "Untagged", position ).AddComponent<MeshRenderer>().transform.parent = building.transform;
 		BreakableScript breakable = building.AddComponent<BreakableScript>();
 		breakable.m_PointsPrefab = points;
 		breakable.m_StaticDamageList = new[] { new BreakableScript.StaticDamageInfo {

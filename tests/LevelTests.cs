@@ -80,7 +80,7 @@ public class LevelTests : LevelTest {
 		tilted.gameObject.AddComponent<KeepUprightScript>().m_UprightForce = 10.0f;
 		upright.gameObject.AddComponent<KeepUprightScript>().m_UprightForce = 10.0f;
 		Run( 0.02f );
-		Assert.True( tilted.angularVelocity.z < -0.1f );
+		Assert.Equal( -0.346f, tilted.angularVelocity.z, 3 );
 		Near( new Vector3( 1, 0, 0 ), tilted.velocity );
 		Near( Vector3.zero, upright.angularVelocity );
 	}
