@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Linq;
 
 /// <summary>
 /// Breakable object with damage stages. As health drops it swaps materials or meshes and spawns
@@ -76,7 +77,7 @@ public class BreakableScript : MonoBehaviour {
 	/// later.
 	/// </summary>
 	void OnDisable() {
-		foreach( Transform child in transform ) {
+		foreach( Transform child in transform.Cast<Transform>().ToArray() ) {
 			child.parent = null;
 			
 			if( child.particleEmitter ) {
@@ -122,7 +123,12 @@ public class BreakableScript : MonoBehaviour {
 			if( points && points.IsVictim( self, other ) ) {
 
 				points.m_Value += score;
-				pointObj.guiText.text = "+" + points.m_Value;
+				if( pointObj.guiText ) {
+					pointObj.guiText.text = "+" + points.m_Value;
+				}
+				else {
+					pointObj.GetComponent<TextMesh>().text = "+" + points.m_Value;
+				}
 
 				return true;
 			}

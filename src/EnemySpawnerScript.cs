@@ -58,6 +58,7 @@ public class EnemySpawnerScript : MonoBehaviour {
 		GameObject buildingObject = GameObject.FindGameObjectWithTag("Building");
 		if( !buildingObject ) return;
 		
+		CancelInvoke("CheckForFail");
 		Invoke("Fail", m_FailCheckTimer );
 	}
 

@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Linq;
 
 /// <summary>
 /// Flies toward a target, optionally homes, and explodes on its first collision or after a delay.
@@ -6,6 +7,7 @@ using UnityEngine;
 public class Projectile : MonoBehaviour {
 
     private GameObject m_Target;
+    private bool m_Exploded;
     public float m_DesiredVelocity	= 5.0f;
     public bool  m_RotationFollowsVelocity 			= true;
     public bool  m_Homing;
@@ -30,7 +32,7 @@ public class Projectile : MonoBehaviour {
     void OnDisable()
     {
         // Nicely remove the children
-        foreach (Transform Child in transform)
+        foreach (Transform Child in transform.Cast<Transform>().ToArray())
         {
 
             // Children are detached first so trails survive the projectile's destruction.
@@ -102,6 +104,9 @@ public class Projectile : MonoBehaviour {
 
     void Explode(Vector3 impactNormal)
     {
+        // Destroy waits for the frame's end; a second contact before then must not blow again.
+        if (m_Exploded) return;
+        m_Exploded = true;
         Vector3 explodePoint = transform.position;
 
 

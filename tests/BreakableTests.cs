@@ -109,6 +109,19 @@ public class BreakableTests : LevelTest {
 		Hit( building.gameObject, boulder, new Vector3( 1, 0, 0 ), Vector3.zero );
 		Assert.Equal( new[] { "+100", "+250" }, Popups().Select( p => p.text ) );
 		Assert.Equal( before + 260, Stat( "CollDamageValue" ) );
+
+		// The 3D text variant of the popup adds up the same way.
+		GameObject textMesh = Make( "Points" );
+		textMesh.AddComponent<TextMesh>();
+		textMesh.AddComponent<MeshRenderer>();
+		textMesh.AddComponent<PointsScript>();
+		textMesh.SetActive( false );
+		building = Breakable( "Building", 100, false );
+		building.m_PointsPrefab = textMesh.transform;
+		Run( 0.2f );
+		Hit( building.gameObject, other, new Vector3( 5, 0, 0 ), Vector3.zero );
+		Hit( building.gameObject, other, new Vector3( 5, 0, 0 ), Vector3.zero );
+		Assert.Equal( "+100", GameObject.FindGameObjectsWithTag( "Points" ).Single( p => p.GetComponent<TextMesh>() ).GetComponent<TextMesh>().text );
 	}
 
 	[Fact]

@@ -38,13 +38,14 @@ public class ProjectileTests : LevelTest {
 		GameObject go = Make();
 		go.AddComponent<Rigidbody>();
 		Projectile projectile = go.AddComponent<Projectile>();
-		projectile.m_InitSpawnList = new[] { trail.transform };
+		projectile.m_InitSpawnList = new[] { trail.transform, trail.transform };
 		projectile.m_ImpactSpawnList = new[] { impact.transform };
 		projectile.m_Homing = true;
 		projectile.m_HomingRate = 10.0f;
 		projectile.Fire( target );
 		Near( new Vector3( 5, 0, 0 ), go.rigidbody.velocity );
-		GameObject spawnedTrail = GameObject.FindWithTag( "Trail" );
+		GameObject[] trails = GameObject.FindGameObjectsWithTag( "Trail" );
+		GameObject spawnedTrail = trails[0];
 		Assert.Same( go.transform, spawnedTrail.transform.parent );
 
 		target.transform.position = new Vector3( 0, 10, 0 );
@@ -56,8 +57,8 @@ public class ProjectileTests : LevelTest {
 		Run( 0.02f );
 		Assert.False( go );
 		Near( Vector3.right * -1.0f, GameObject.FindWithTag( "Impact" ).transform.forward );
-		Assert.Null( spawnedTrail.transform.parent );
-		Assert.Equal( 0.0f, spawnedTrail.GetComponent<ParticleEmitter>().maxEmission );
+		// Every trail is let go to fade, not only every other one.
+		Assert.All( trails, t => Assert.True( t && t.transform.parent == null && t.GetComponent<ParticleEmitter>().maxEmission == 0.0f ) );
 
 		go = Make();
 		go.AddComponent<Projectile>().m_ExplosionTime = 0.5f;

@@ -99,7 +99,7 @@ namespace UnityEngine {
 					Call( b, "OnDisable", null );
 				}
 			}
-			foreach( Transform child in go.transform ) {
+			foreach( Transform child in go.transform.Cast<Transform>().ToArray() ) {
 				DestroyNow( child.gameObject );
 			}
 			go.transform.Attach( null );

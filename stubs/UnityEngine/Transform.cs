@@ -54,7 +54,11 @@ namespace UnityEngine {
 			return new Vector3( local.x / localScale.x, local.y / localScale.y, local.z / localScale.z );
 		}
 
-		/// <summary>A copy of the direct children, so a loop may detach them.</summary>
-		public IEnumerator GetEnumerator() { return m_Children.ToArray().GetEnumerator(); }
+		/// <summary>The direct children by index, as the engine goes: detaching one inside the loop skips the next.</summary>
+		public IEnumerator GetEnumerator() {
+			for( int i = 0; i < m_Children.Count; ++i ) {
+				yield return m_Children[i];
+			}
+		}
 	}
 }
