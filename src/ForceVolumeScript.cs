@@ -47,12 +47,12 @@ public class ForceVolumeScript : MonoBehaviour {
         }
 
         // After all of this, calculate our velocity's relation to our force.
-        Vector3 velocityNormalzed = other.rigidbody.velocity;
+        Vector3 velocityNormalized = other.rigidbody.velocity;
         // A body at rest normalises to zero, fails the dot test, and gets no push.
-        velocityNormalzed.Normalize();
+        velocityNormalized.Normalize();
         // Only bodies already moving mostly along local right, at least 0.2 in cosine by default,
         // are pushed further.
-        if (Vector3.Dot(velocityNormalzed, (transform.right)) >= m_DotTolerance)
+        if (Vector3.Dot(velocityNormalized, (transform.right)) >= m_DotTolerance)
         {
             if (other.rigidbody && !other.rigidbody.isKinematic)
                 other.rigidbody.AddForce(transform.right * effectiveForce);
